@@ -172,16 +172,15 @@ namespace MediaServicesReport
                 Log("      Last Modified Date: " + channel.LastModified.ToUniversalTime().ToString() + " UTC");
                 Log("      Description: " + channel.Description);
 
-                // Preview endpoints are printed as full absolute URIs, unlike ingest endpoints
+                // Preview endpoints are printed as full absolute URIs, like ingest endpoints
                 // below.
                 foreach (ChannelEndpoint preview in channel.Preview.Endpoints)
                     Log("      Preview URL: " + preview.Url.AbsoluteUri);
 
                 foreach (ChannelEndpoint ingest in channel.Input.Endpoints)
                 {
-                    // Prints only the URL path of the ingest endpoint; scheme and host are left
-                    // out, and the port follows on its own line.
-                    Log("      Ingest URL: " + ingest.Url.AbsolutePath);
+                    // Prints the full ingest URL; the port also follows on its own line.
+                    Log("      Ingest URL: " + ingest.Url.AbsoluteUri);
                     Log("         Protocol: " + ingest.Protocol.ToString());
                     Log("         Port: " + ingest.Url.Port.ToString());
                 }

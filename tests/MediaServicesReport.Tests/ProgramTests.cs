@@ -67,7 +67,7 @@ namespace MediaServicesReport.Tests
                 "========== Channels ==========",
                 "Number of channels: 1", "Channel name: live1",
                 "Preview URL: https://live1-preview.channel.example/preview",
-                "Ingest URL: /live/ingest1", "Protocol: RTMP", "Port: 1935",
+                "Ingest URL: rtmp://live1.channel.example:1935/live/ingest1", "Protocol: RTMP", "Port: 1935",
                 "Program Name: show42", "Manifest Name: show42.ism", "Archive Asset ID: nb:cid:UUID:a-archive42",
                 "========== Jobs ==========",
                 "Total jobs remembered: 3",
